@@ -111,6 +111,7 @@ public class BoostBar : Singleton<BoostBar>
             
             tutorialManager.stopedGameForBoost = false;
             boostCount++;
+            bouncee.Impulse(bouncee.extraBoostPower);
             AccuracyManager.Instance.ShowBoost (boostCount);
             // unlockedBoost 1 is the tutorial stage; timeScale is restored because the tutorial
             // pauses the game for the boost.

@@ -145,7 +145,7 @@ public class Bouncee : Singleton<Bouncee>
         {
             if(flew && !inContact)
             {
-                boostBar.Hide();
+                boostBar.Hide(0.2f);
                 // Checked each falling step so the highscore is registered only until the state
                 // changes to InHighscore.
                 if (Enum.GameState != GameState.InHighscore)
@@ -306,7 +306,7 @@ public class Bouncee : Singleton<Bouncee>
     /// </summary>
     public IEnumerator Timer()
     {
-        boostBar.Show();
+        boostBar.Show(0.2f);
         WaitForSeconds waitTime = new WaitForSeconds(.2f);
         yield return waitTime;
         boostBar.Holding();
