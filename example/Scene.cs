@@ -56,7 +56,7 @@ public static class Scene
         bouncer.trans.position = new Vector3(-2, 1, 0);
         Box(bouncer.gameObject, new Vector3(1, -1.65f, 20), new Vector3(10, 4, 100), true);
         skinBanner.tag = "Skin Banner";
-        skinBanner.boxCollider = Box(skinBanner.gameObject, new Vector3(0, 0, -4), new Vector3(12, 8, 4), true);
+        skinBanner.boxCollider = Box(skinBanner.gameObject, new Vector3(0, 0, -4), new Vector3(12, 4, 4), true);
 
         cameraFollow.cameraa = cameraFollow.gameObject.AddComponent<Camera>();
         cameraFollow.bounceeTrans = bouncee.trans;
@@ -208,7 +208,7 @@ public static class Scene
 
         gameManager.balloonsTrans = Table(14, i => new GameObject("GameManager.balloon " + (i + 1)).transform);
         gameManager.ballonsMesh = gameManager.balloonsTrans.Select(t => t.gameObject.AddComponent<MeshRenderer>()).ToArray();
-        gameManager.newSkinBannerYPositionAdder = 10;
+        gameManager.newSkinBannerYPositionAdder = 30;
         upgradeManager.minUpgradeCountToSkinBannerAdder = 3;
 
         foreach (var slider in new[] { boostBar.slider, boostBar.topMark, boostBarBot.slider, boostBarBot.topMark, newBoostBar.slider, newBoostBar.topMark })

@@ -44,7 +44,7 @@ public class BoostBar : Singleton<BoostBar>
     /// Snapshot the inspector value so a miss or Empty can undo the speed-ups from
     /// ChangeDifficulty.
     /// </summary>
-    void Start ()
+    void Awake ()
     {
         originalTimeBar = timeBar;
     }
