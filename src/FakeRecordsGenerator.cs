@@ -41,6 +41,8 @@ public class FakeRecordsGenerator : Singleton<FakeRecordsGenerator>
             fakeRecordsStack.Push(fakeRecords[i]);
         }
 
+        userNamesList.Clear();
+        flagsList.Clear();
         for (int i = 0; i < library.userNames.Length; i++)
         {
             userNamesList.Add(library.userNames[i]);
