@@ -70,8 +70,6 @@ namespace UnityEngine
         public static Vector3 operator *(float d, Vector3 a) => a * d;
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
-
-        public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
     }
 
     public struct Color
@@ -91,7 +89,6 @@ namespace UnityEngine
 
     public struct Bounds
     {
-        public Vector3 center;
         public Vector3 extents;
     }
 
@@ -104,7 +101,7 @@ namespace UnityEngine
 
     public class AnimationCurve
     {
-        public Keyframe[] keys;
+        readonly Keyframe[] keys;
 
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
@@ -144,9 +141,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1;
-        public static float fixedDeltaTime => Engine.FixedStep;
     }
 
     public static class Debug
@@ -431,10 +426,9 @@ namespace UnityEngine
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
         public Texture mainTexture { get; set; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Color color { get => colors.TryGetValue("_Color", out Color c) ? c : new Color(1, 1, 1); set => SetColor("_Color", value); }
 
         public void SetColor(string name, Color value) { colors[name] = value; }
-        public Color GetColor(string name) => colors.TryGetValue(name, out Color c) ? c : new Color(1, 1, 1);
     }
 
     public class Renderer : Component
@@ -463,11 +457,10 @@ namespace UnityEngine
         public Color color { get; set; } = new Color(1, 1, 1);
     }
 
+    /// <summary>Nothing is drawn here, so pausing the particles has nothing to stop.</summary>
     public class ParticleSystem : Component
     {
-        public bool isPaused { get; private set; }
-
-        public void Pause() { isPaused = true; }
+        public void Pause() { }
     }
 
     /// <summary>Remembers the parameters and triggers that the scripts set.</summary>
@@ -477,7 +470,6 @@ namespace UnityEngine
         public readonly List<string> triggers = new List<string>();
 
         public void SetBool(string name, bool value) { bools[name] = value; }
-        public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
         public void SetTrigger(string name) { triggers.Add(name); }
     }
 
@@ -514,7 +506,7 @@ namespace UnityEngine
     /// </summary>
     public static class Engine
     {
-        public const float FixedStep = 0.02f;
+        const float FixedStep = 0.02f;
         public const float FrameTime = 1f / 60;
 
         static readonly List<GameObject> objects = new List<GameObject>();
@@ -545,7 +537,6 @@ namespace UnityEngine
         {
             frame++;
             float scaled = dt * Time.timeScale;
-            Time.unscaledDeltaTime = dt;
             Time.deltaTime = scaled;
             scaledTime += scaled;
 
