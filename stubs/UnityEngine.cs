@@ -230,7 +230,7 @@ namespace UnityEngine
         /// <summary>The components of that type on active objects, in an array of that very type.</summary>
         public static Object[] FindObjectsOfType(Type type)
         {
-            var found = Engine.Objects.Where(o => o.activeSelf).SelectMany(o => o.components).Where(type.IsInstanceOfType).ToArray();
+            var found = Engine.ActiveComponents().Where(type.IsInstanceOfType).ToArray();
             var result = (Object[])Array.CreateInstance(type, found.Length);
             Array.Copy(found, result, found.Length);
             return result;
@@ -667,8 +667,10 @@ namespace UnityEngine
             foreach (var behaviour in b.gameObject.components.OfType<MonoBehaviour>().ToList()) Send(behaviour, message, a);
         }
 
-        static IEnumerable<T> Components<T>() where T : Component =>
-            objects.Where(o => o.activeSelf).SelectMany(o => o.components.OfType<T>()).ToList();
+        static IEnumerable<T> Components<T>() where T : Component => ActiveComponents().OfType<T>().ToList();
+
+        /// <summary>The components of the active objects, in the order they were added.</summary>
+        internal static IEnumerable<Component> ActiveComponents() => objects.Where(o => o.activeSelf).SelectMany(o => o.components);
 
         /// <summary>Calls a Unity message found by name, private ones and those of base classes too.</summary>
         static void Send(MonoBehaviour target, string message, params object[] args)
