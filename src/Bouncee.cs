@@ -202,7 +202,7 @@ public class Bouncee : Singleton<Bouncee>
 
         // A lucky roll needs more than one unlocked boost and scales the flight by 1.1, counting
         // as Perfect.
-        if (Random.Range(0, 100) <= luckPercentage && upgradeManager.unlockedBoost > 1)
+        if (Random.Range(0, 100) < luckPercentage && upgradeManager.unlockedBoost > 1)
         {
             //lucky
             originalFlyMultiplier = flyMultiplier *= 1.1f;

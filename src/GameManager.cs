@@ -361,7 +361,7 @@ public class GameManager : Singleton<GameManager>
             AnalyticsManager.Instance?.FireAnalyticsEvent("Combo", null, new Dictionary<string, object>() { { "Count", currentBoostCount } }, currentBoostCount);
         }
 
-        if (originalScore > currentHighscore)
+        if ((int)originalScore > currentHighscore)
         {
             newHighscore = true;
             highscore = false;

@@ -185,13 +185,13 @@ public class TutorialManager : Singleton<TutorialManager>
 
     public void HoldTween()
     {
-        // One grow, shrink, grow pulse of 1.5 s in total; only the first step is kept in
-        // holdTween, so Kill stops the chain only if it is still in that step.
+        // One grow, shrink, grow pulse of 1.5 s in total; each step is kept in holdTween in turn,
+        // so Kill stops the chain in whichever step it is.
         holdTween = thumbIconTrans.DOScale( 1.1f, 0.5f ).SetUpdate( true ).OnComplete( () =>
             {
-                thumbIconTrans.DOScale( 0.9f, 0.5f ).SetUpdate( true ).OnComplete( () =>
+                holdTween = thumbIconTrans.DOScale( 0.9f, 0.5f ).SetUpdate( true ).OnComplete( () =>
                 {
-                    thumbIconTrans.DOScale( 1.1f, 0.5f ).SetUpdate( true );
+                    holdTween = thumbIconTrans.DOScale( 1.1f, 0.5f ).SetUpdate( true );
                 });
             }
         );

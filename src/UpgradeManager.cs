@@ -140,8 +140,6 @@ public class UpgradeManager : Singleton<UpgradeManager> {
         // extrapolation one level before the effect does. Example: table length 10, level 10 gives
         // amountAfterMax 0 and price = last price * 1.3 * 1.
         if (currentBounceLevel > library.bouncePowerPerLevel.Length - 1) {
-            // CeilToInt here, while Setup truncates with an int cast, so a reloaded price can be
-            // one coin lower than the one shown right after buying.
             currentBounceUpgradePrice = Mathf.CeilToInt(library.bounceUpgradePricePerLevel[library.bounceUpgradePricePerLevel.Length - 1] * bouncePriceMultiplierAfterLevel10 * (amountAfterMax + 1));
         }
         else {
@@ -516,23 +514,23 @@ public class UpgradeManager : Singleton<UpgradeManager> {
         
         // GET the prices
         currentBounceUpgradePrice = currentBounceLevel > library.bounceUpgradePricePerLevel.Length ?
-            (int)(library.bounceUpgradePricePerLevel[library.bounceUpgradePricePerLevel.Length - 1] *
+            Mathf.CeilToInt(library.bounceUpgradePricePerLevel[library.bounceUpgradePricePerLevel.Length - 1] *
                   bouncePriceMultiplierAfterLevel10 * (amountAfterMaxBounce + 1)) : 
             library.bounceUpgradePricePerLevel[currentBounceLevel - 1];
 
         currentLuckUpgradePrice = currentLuckLevel > library.luckUpgradePricePerLevel.Length ?
-            (int)(library.luckUpgradePricePerLevel[library.luckUpgradePricePerLevel.Length - 1] *
+            Mathf.CeilToInt(library.luckUpgradePricePerLevel[library.luckUpgradePricePerLevel.Length - 1] *
                 luckPriceMultiplierAfterLevel10 * (amountAfterMaxLuck + 1)) : 
             library.luckUpgradePricePerLevel[currentLuckLevel - 1];
 
         currentEarningsUpgradePrice = currentEarningsLevel > library.earningsUpgradePricePerLevel.Length ?
-            (int)(library.earningsUpgradePricePerLevel[library.earningsUpgradePricePerLevel.Length - 1] *
+            Mathf.CeilToInt(library.earningsUpgradePricePerLevel[library.earningsUpgradePricePerLevel.Length - 1] *
                 earningsPriceMultiplierAfterLevel10 * (amountAfterMaxEarnings + 1)) : 
             library.earningsUpgradePricePerLevel[currentEarningsLevel - 1];
         
         
         currentBoostUpgradePrice = currentBoostLevel > library.boostPowerUpgradePricePerLevel.Length ?
-            (int)(library.boostPowerUpgradePricePerLevel[library.boostPowerUpgradePricePerLevel.Length - 1] *
+            Mathf.CeilToInt(library.boostPowerUpgradePricePerLevel[library.boostPowerUpgradePricePerLevel.Length - 1] *
                   boostPowerPriceMultiplierAfterLevel10 * (amountAfterMaxBoost + 1)) : 
             library.boostPowerUpgradePricePerLevel[currentBoostLevel - 1];
 

@@ -23,18 +23,17 @@ public class RuleTests : GameTest
 
     // Price tables hold 10 entries, effect tables 11. Bought up to level 10, the next price is the
     // table's last; at 11 the last times the kind's multiplier, at 12 twice that; past level 11
-    // the effect grows by the kind's adder. Buying rounds the extrapolated price up where loading
-    // truncates it, so bounce and earnings show a coin less after a restart.
+    // the effect grows by the kind's adder. Buying and loading both round the extrapolated price up.
     [Theory]
     [InlineData("bounce", 9, 330, 1.9f, 330)]
-    [InlineData("bounce", 10, 429, 2f, 428)]
-    [InlineData("bounce", 11, 858, 2.2f, 857)]
+    [InlineData("bounce", 10, 429, 2f, 429)]
+    [InlineData("bounce", 11, 858, 2.2f, 858)]
     [InlineData("luck", 9, 330, 27f, 330)]
     [InlineData("luck", 10, 462, 30f, 462)]
     [InlineData("luck", 11, 924, 30.5f, 924)]
     [InlineData("earnings", 9, 330, 90f, 330)]
-    [InlineData("earnings", 10, 397, 100f, 396)]
-    [InlineData("earnings", 11, 793, 105f, 792)]
+    [InlineData("earnings", 10, 397, 100f, 397)]
+    [InlineData("earnings", 11, 793, 105f, 793)]
     [InlineData("boost", 9, 360, 1.9f, 360)]
     [InlineData("boost", 10, 540, 2f, 540)]
     [InlineData("boost", 11, 1080, 2.15f, 1080)]
