@@ -25,19 +25,19 @@ public class RuleTests : GameTest
     // table's last; at 11 the last times the kind's multiplier, at 12 twice that; past level 11
     // the effect grows by the kind's adder. Buying and loading both round the extrapolated price up.
     [Theory]
-    [InlineData("bounce", 9, 330, 1.9f, 330)]
-    [InlineData("bounce", 10, 429, 2f, 429)]
-    [InlineData("bounce", 11, 858, 2.2f, 858)]
-    [InlineData("luck", 9, 330, 27f, 330)]
-    [InlineData("luck", 10, 462, 30f, 462)]
-    [InlineData("luck", 11, 924, 30.5f, 924)]
-    [InlineData("earnings", 9, 330, 90f, 330)]
-    [InlineData("earnings", 10, 397, 100f, 397)]
-    [InlineData("earnings", 11, 793, 105f, 793)]
-    [InlineData("boost", 9, 360, 1.9f, 360)]
-    [InlineData("boost", 10, 540, 2f, 540)]
-    [InlineData("boost", 11, 1080, 2.15f, 1080)]
-    public void UpgradePriceAndEffectInsideAndPastTheTables(string kind, int level, int price, float effect, int loadedPrice)
+    [InlineData("bounce", 9, 330, 1.9f)]
+    [InlineData("bounce", 10, 429, 2f)]
+    [InlineData("bounce", 11, 858, 2.2f)]
+    [InlineData("luck", 9, 330, 27f)]
+    [InlineData("luck", 10, 462, 30f)]
+    [InlineData("luck", 11, 924, 30.5f)]
+    [InlineData("earnings", 9, 330, 90f)]
+    [InlineData("earnings", 10, 397, 100f)]
+    [InlineData("earnings", 11, 793, 105f)]
+    [InlineData("boost", 9, 360, 1.9f)]
+    [InlineData("boost", 10, 540, 2f)]
+    [InlineData("boost", 11, 1080, 2.15f)]
+    public void UpgradePriceAndEffectInsideAndPastTheTables(string kind, int level, int price, float effect)
     {
         string key = char.ToUpper(kind[0]) + kind.Substring(1) + " Level";
         Game.Menu("CurrencyAmount=5000", "Bounce Level=2", "Luck Level=2", "Earnings Level=2", key + "=" + level);
@@ -48,7 +48,7 @@ public class RuleTests : GameTest
 
         Game.Restart();
         Engine.Run(2);
-        Assert.Equal("<sprite=0>" + loadedPrice, Price(kind));
+        Assert.Equal("<sprite=0>" + price, Price(kind));
         Assert.Equal(effect, Effect(kind), 4);
     }
 
