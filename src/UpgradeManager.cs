@@ -179,17 +179,10 @@ public class UpgradeManager : Singleton<UpgradeManager> {
         CheckUpgradeButtons();
     
         // Analytics are skipped when no analytics manager instance exists.
-        var analyticsManager = Singleton<AnalyticsManager>.Instance;
-        if (analyticsManager != null) {
-            var analyticsEvent = $"UpgradeBought {UpgradeType.BouncePower.ToString()}";
-            var amount = (float?)null;
-            var upgradeData = new Dictionary<string, object>() {
-                { "UpgradeType", UpgradeType.BouncePower },
-                { "UpgradeLevel", currentBounceLevel}
-            };
-            var levelToSaveOutput = currentBounceLevel;
-            analyticsManager.FireAnalyticsEvent(analyticsEvent, amount, upgradeData, levelToSaveOutput);
-        }
+        Singleton<AnalyticsManager>.Instance?.FireAnalyticsEvent($"UpgradeBought {UpgradeType.BouncePower}", null, new Dictionary<string, object>() {
+            { "UpgradeType", UpgradeType.BouncePower },
+            { "UpgradeLevel", currentBounceLevel}
+        }, currentBounceLevel);
     }
 
     /// <summary>
@@ -246,17 +239,10 @@ public class UpgradeManager : Singleton<UpgradeManager> {
         
         CheckUpgradeButtons();
         
-        var analyticsManager = Singleton<AnalyticsManager>.Instance;
-        if (analyticsManager != null) {
-            var analyticsEvent = $"UpgradeBought {UpgradeType.Luck.ToString()}";
-            var amount = (float?)null;
-            var upgradeData = new Dictionary<string, object>() {
-                { "UpgradeType", UpgradeType.Luck },
-                { "UpgradeLevel", currentLuckLevel}
-            };
-            var levelToSaveOutput = currentLuckLevel;
-            analyticsManager.FireAnalyticsEvent(analyticsEvent, amount, upgradeData, levelToSaveOutput);
-        }
+        Singleton<AnalyticsManager>.Instance?.FireAnalyticsEvent($"UpgradeBought {UpgradeType.Luck}", null, new Dictionary<string, object>() {
+            { "UpgradeType", UpgradeType.Luck },
+            { "UpgradeLevel", currentLuckLevel}
+        }, currentLuckLevel);
     }
 
     /// <summary>
@@ -313,17 +299,10 @@ public class UpgradeManager : Singleton<UpgradeManager> {
 
         CheckUpgradeButtons();
         
-        var analyticsManager = Singleton<AnalyticsManager>.Instance;
-        if (analyticsManager != null) {
-            var analyticsEvent = $"UpgradeBought {UpgradeType.Earnings.ToString()}";
-            var amount = (float?)null;
-            var upgradeData = new Dictionary<string, object>() {
-                { "UpgradeType", UpgradeType.Earnings },
-                { "UpgradeLevel", currentEarningsLevel}
-            };
-            var levelToSaveOutput = currentEarningsLevel;
-            analyticsManager.FireAnalyticsEvent(analyticsEvent, amount, upgradeData, levelToSaveOutput);
-        }
+        Singleton<AnalyticsManager>.Instance?.FireAnalyticsEvent($"UpgradeBought {UpgradeType.Earnings}", null, new Dictionary<string, object>() {
+            { "UpgradeType", UpgradeType.Earnings },
+            { "UpgradeLevel", currentEarningsLevel}
+        }, currentEarningsLevel);
     }
     
     /// <summary>
@@ -385,17 +364,10 @@ public class UpgradeManager : Singleton<UpgradeManager> {
                 
         CheckUpgradeButtons();
         
-        var analyticsManager = Singleton<AnalyticsManager>.Instance;
-        if (analyticsManager != null) {
-            var analyticsEvent = $"UpgradeBought {UpgradeType.BoostPower.ToString()}";
-            var amount = (float?)null;
-            var upgradeData = new Dictionary<string, object>() {
-                { "UpgradeType", UpgradeType.BoostPower },
-                { "UpgradeLevel", currentBoostLevel}
-            };
-            var levelToSaveOutput = currentBoostLevel;
-            analyticsManager.FireAnalyticsEvent(analyticsEvent, amount, upgradeData, levelToSaveOutput);
-        }
+        Singleton<AnalyticsManager>.Instance?.FireAnalyticsEvent($"UpgradeBought {UpgradeType.BoostPower}", null, new Dictionary<string, object>() {
+            { "UpgradeType", UpgradeType.BoostPower },
+            { "UpgradeLevel", currentBoostLevel}
+        }, currentBoostLevel);
     }
 
     /// <summary>
