@@ -102,7 +102,6 @@ public class Bouncer : Singleton<Bouncer>
         chargeTween = trans.DOLocalMoveY(.2f, 1.35f).SetEase(Ease.Linear).OnComplete(() =>
          {
              CancelCharge();
-             return;
          });
     }
 

@@ -79,7 +79,6 @@ public class CameraFollow : Singleton<CameraFollow>
                 isShowingParticleSystem = true;
             }
 
-            float currentValue = RenderSettings.fogEndDistance;
             // A new tween starts every frame above 1000, each easing fog toward 3200 over 3 s.
             DOTween.To(() => RenderSettings.fogEndDistance, t => RenderSettings.fogEndDistance = t, 3200, 3);
         }

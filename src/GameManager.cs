@@ -779,7 +779,7 @@ public class GameManager : Singleton<GameManager>
         // position is saved so it is restored on the next load.
         int newPosition = currentHighscore + newSkinBannerYPositionAdder;
 
-        bannerSkin.transform.position = new Vector3(0, (float)newPosition, 4);
+        bannerSkin.transform.position = new Vector3(0, newPosition, 4);
         PlayerPrefs.SetInt("NewSkinBannerYPosition", newPosition);
     }
 
@@ -800,7 +800,7 @@ public class GameManager : Singleton<GameManager>
         if (PlayerPrefs.HasKey("NewSkinBannerYPosition"))
         {
             newSkinBannerYPosition = PlayerPrefs.GetInt("NewSkinBannerYPosition");
-            bannerSkin.transform.position = new Vector3(0, (float)newSkinBannerYPosition, 4);
+            bannerSkin.transform.position = new Vector3(0, newSkinBannerYPosition, 4);
         }
         else
         {
