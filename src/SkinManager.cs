@@ -225,7 +225,7 @@ public class SkinManager : Singleton<SkinManager> {
     /// Menu preview variant. It swaps only the mesh, because CurrentSkinShowing has already set the
     /// material, which may be the locked material.
     /// </summary>
-    public void VerifyTest()
+    public void VerifyPreviewSkin()
     {
         //Bouncee...................
         if (currentSkinIndex == 0 || currentSkinIndex == 1) 
@@ -445,8 +445,8 @@ public class SkinManager : Singleton<SkinManager> {
             selectButtonImage.color = new Color(selectButtonImage.color.r, selectButtonImage.color.g, selectButtonImage.color.b, 1);
         }
 
-        // Run after the material is set, since VerifyTest changes only the model and mesh.
-        VerifyTest();
+        // Run after the material is set, since VerifyPreviewSkin changes only the model and mesh.
+        VerifyPreviewSkin();
 
         bouncee.choosingSkin = true;
         bouncee.animator.SetBool("ChoosingSkin",bouncee.choosingSkin);
